@@ -1,0 +1,6 @@
+using UnityEngine;
+using Unity.Netcode;
+
+public class Billboard : NetworkBehaviour
+{
+}
