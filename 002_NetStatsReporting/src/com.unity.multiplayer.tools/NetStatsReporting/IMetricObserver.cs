@@ -1,0 +1,6 @@
+namespace Unity.Multiplayer.Tools.NetStats
+{
+    interface IMetricObserver
+    {
+    }
+}

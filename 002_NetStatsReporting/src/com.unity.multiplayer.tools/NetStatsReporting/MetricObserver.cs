@@ -1,0 +1,8 @@
+using Unity.Multiplayer.Tools.NetStats;
+
+namespace Unity.Multiplayer.Tools
+{
+    class MetricObserver : IMetricObserver
+    {
+    }
+}
