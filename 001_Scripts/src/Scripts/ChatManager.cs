@@ -20,6 +20,7 @@ public class ChatManager : NetworkBehaviour
         else
         {
             _instance = this;
+            SendButton.onClick.AddListener(SendButtonClick);
         }
     }
 

@@ -20,6 +20,8 @@ public class GameManager : NetworkBehaviour
         else
         {
             _instance = this;
+            NetworkManager.Singleton.OnClientConnectedCallback += id => OnPlayerConnected((NetworkID)id);
+            NetworkManager.Singleton.OnClientDisconnectCallback += id => OnPlayerDisconnected((NetworkID)id);
         }
     }
 
