@@ -160,7 +160,7 @@ public class Transform : Component
 
     public Vector3 position
     {
-        get => Parent == null ? localPosition : Parent.position + Parent.rotation * localPosition;
+        get => Parent == null ? localPosition : Parent.TransformPoint(localPosition.x, localPosition.y, localPosition.z);
         set => localPosition = Parent == null ? value : Quaternion.Inverse(Parent.rotation) * (value - Parent.position);
     }
 
@@ -227,7 +227,7 @@ public class Rigidbody : Component
     public void AddExplosionForce(float force, Vector3 position, float radius, float upwardsModifier, ForceMode mode)
     {
         Vector3 away = transform.position - position;
-        float share = 1 - Vector3.Distance(transform.position, position) / radius;
+        float share = 1 - away.V.Length() / radius;
         away.Normalize();
         if (share > 0)
             AddForce(away * (force * share), mode);
@@ -253,8 +253,9 @@ public static class Physics
         foreach (var c in Scene.Each<Collider>().Where(c => (layerMask.value & 1 << c.gameObject.layer) != 0))
         {
             Vector3 centre = c.transform.position;
-            float reach = radius + c.radius, along = Num.Vector3.Dot((origin - centre).V, direction.V);
-            float outside = (origin - centre).V.LengthSquared() - reach * reach, distance = -along - MathF.Sqrt(along * along - outside);
+            Num.Vector3 offset = (origin - centre).V;
+            float reach = radius + c.radius, along = Num.Vector3.Dot(offset, direction.V);
+            float outside = offset.LengthSquared() - reach * reach, distance = -along - MathF.Sqrt(along * along - outside);
             if (outside > 0 && distance >= 0 && distance < nearest)
             {
                 nearest = distance;
