@@ -52,7 +52,7 @@ namespace UnityEngine.Networking.Types
 
 namespace Unity.Collections
 {
-    // the namespace only: NetVarString imports it
+    // NetVarString imports it
     class Namespace { }
 }
 
@@ -62,9 +62,9 @@ namespace Unity.Netcode.Components
     {
         (Vector3, Quaternion) committed;
         protected virtual bool OnIsServerAuthoritative() => true;
-        public bool CanCommitToTransform => OnIsServerAuthoritative() ? NetworkManager.Singleton.IsServer : IsOwner;
+        public bool CanCommitToTransform => OnIsServerAuthoritative() ? IsServer : IsOwner;
 
-        // where this peer can't commit, the authority's updates undo local changes
+        // the authority's updates undo what others change
         internal void Sync(bool commit = false)
         {
             if (commit || CanCommitToTransform)

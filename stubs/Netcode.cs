@@ -30,6 +30,7 @@ public class NetworkBehaviour : MonoBehaviour
     public NetworkObject NetworkObject => GetComponent<NetworkObject>();
     public bool IsOwner => NetworkObject.OwnerClientId == NetworkManager.Singleton.LocalClientId;
     public bool IsLocalPlayer => NetworkObject.IsPlayerObject && IsOwner;
+    public bool IsServer => NetworkManager.Singleton.IsServer;
 }
 
 public class NetworkObject : MonoBehaviour

@@ -216,8 +216,6 @@ public class Rigidbody : Component
 
     public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
     {
-        if (isKinematic)
-            return;
         if (mode == ForceMode.Impulse)
             velocity += force;
         else

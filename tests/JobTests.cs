@@ -47,6 +47,7 @@ public class JobTests
         Assert.True(SampleScene.Player(0).GetComponent<RocketLauncher>().cam.enabled);
         Assert.False(SampleScene.Player(1).GetComponent<RocketLauncher>().cam.enabled);
         Assert.StartsWith("player 0 at (21.00, 0.25, 1.00) health 100\nlocal team Red shirt Color { r = 1, g = 0, b = 0 }", Play("Alpha9"));
+        Assert.Equal(TeamColours.Default, SampleScene.Player(1).PlayerTeam);
         Assert.StartsWith("player 0 at (-19.00, 0.25, 1.00) health 100\nlocal team Blue shirt Color { r = 0, g = 0, b = 1 }", Play("Alpha0"));
         Assert.Contains("local team Blue", Play("focus Alpha9"));
         SampleScene.Player(0).Health.Value = 50;
@@ -85,13 +86,15 @@ public class JobTests
         Assert.Single(Scene.Each<ImpactExplode>());
         Play("40");
         Assert.Empty(Scene.Each<ImpactExplode>());
-        // aimed 6 m ahead, it lands 5.4 to 6 m from both players; the host had 1 health and respawned
+        // aimed 6 m ahead, it lands 5.4 to 6 m from both players
         Assert.InRange(SampleScene.Player(1).Health.Value, 100 - (150 / 5.4f + 1), 100 - (150 / 6f + 1));
         Assert.Equal(100, SampleScene.Player(0).Health.Value);
         Assert.True(!loose.isKinematic && loose.velocity.z < 0);
         Assert.True(fixedBody.isKinematic && fixedBody.velocity == Vector3.zero);
         Play("ui Fire1");
         Assert.Empty(Scene.Each<ImpactExplode>());
+        Play("", "mouse=400,600 Fire1");
+        Assert.True(Scene.Each<ImpactExplode>()[0].transform.forward.y > 0);
     }
 
     static Rigidbody Body(string tag)

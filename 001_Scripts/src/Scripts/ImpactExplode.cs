@@ -28,7 +28,7 @@ public class ImpactExplode : NetworkBehaviour
                 hit.GetComponent<Rigidbody>().AddExplosionForce(ExplodeForce, explosionPoint, BlastRadius, 1, ForceMode.Impulse);
             }
 
-            if (hit.GetComponent<PlayerController>() != null)
+            if (hit.GetComponent<PlayerController>() != null && IsServer)
             {
                 hit.GetComponent<PlayerController>().Damage(150 / Vector3.Distance(explosionPoint, hit.gameObject.transform.position) + 1);
             }

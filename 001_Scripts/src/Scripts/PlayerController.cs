@@ -143,7 +143,8 @@ public class PlayerController : NetworkBehaviour
         UpdateShirtColour();
 
         //spawn the player at their teams spawn point
-        Health.Value = MaxHealth;
+        if (IsServer)
+            Health.Value = MaxHealth;
         UpdateHealthGUI();
 
 
@@ -300,13 +301,13 @@ public class PlayerController : NetworkBehaviour
                 rb.AddForce(new Vector3(0, 5, 0));
             }
 
-            if (Input.GetKeyDown(KeyCode.Alpha9))
+            if (Input.GetKeyDown(KeyCode.Alpha9) && IsLocalPlayer)
             {
                 PlayerTeam = TeamColours.Red;
                 Respawn();
             }
 
-            if (Input.GetKeyDown(KeyCode.Alpha0))
+            if (Input.GetKeyDown(KeyCode.Alpha0) && IsLocalPlayer)
             {
                 PlayerTeam = TeamColours.Blue;
                 Respawn();

@@ -14,18 +14,15 @@ public class RocketLauncher : NetworkBehaviour
     {
         if (Input.GetButtonDown("Fire1") && IsLocalPlayer == true && NetworkObject.IsSpawned == true)
         {
-            RocketServerRpc();
+            RocketServerRpc(cam.ScreenPointToRay(Input.mousePosition), EventSystem.current.IsPointerOverGameObject());
         }
     }
 
     [ServerRpc(RequireOwnership = false)]
-    void RocketServerRpc()
+    void RocketServerRpc(Ray ray, bool overUI)
     {
-        Ray ray = cam.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
-        Vector3 P1 = Vector3.zero;
-
-        bool overUI = EventSystem.current.IsPointerOverGameObject();
+        Vector3 P1 = ray.origin + ray.direction * 1000;
 
         if (overUI == false)
         {
