@@ -64,7 +64,7 @@ public class SampleScene
         player.AddComponent<NetworkObject>();
         var controller = player.AddComponent<PlayerController>();
         var launcher = player.AddComponent<RocketLauncher>();
-        player.AddComponent<NetworkClientTransform>();
+        player.AddComponent<ClientNetworkTransform>();
         controller.rb = player.AddComponent<Rigidbody>();
         player.AddComponent<Collider>();
         controller.animator = player.AddComponent<Animator>();

@@ -8,7 +8,7 @@ namespace Unity.Multiplayer.Samples.Utilities.ClientAuthority
     /// Can work with either server or owner authority
     /// </summary>
     [DisallowMultipleComponent]
-    public class NetworkClientTransform : NetworkTransform
+    public class ClientNetworkTransform : NetworkTransform
     {
         /// <summary>
         /// Used to determine who can write to this transform. Owner client only.
