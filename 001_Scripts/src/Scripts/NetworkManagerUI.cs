@@ -26,7 +26,7 @@ public class NetworkManagerUI : MonoBehaviour
             if (IPinput.text == "")
                 IPinput.text = "127.0.0.1";
             if (ConvertedPort == 0)
-                ConvertedPort = (ushort)7777;
+                ConvertedPort = 7777;
 
             transport.SetConnectionData(IPinput.text, ConvertedPort);
 
@@ -47,7 +47,7 @@ public class NetworkManagerUI : MonoBehaviour
             if (IPinput.text == "")
                 IPinput.text = "127.0.0.1";
             if (ConvertedPort == 0)
-                ConvertedPort = (ushort)7777;
+                ConvertedPort = 7777;
 
             transport.SetConnectionData(IPinput.text, ConvertedPort);
 
@@ -68,7 +68,7 @@ public class NetworkManagerUI : MonoBehaviour
             if (IPinput.text == "")
                 IPinput.text = "127.0.0.1";
             if (ConvertedPort == 0)
-                ConvertedPort = (ushort)7777;
+                ConvertedPort = 7777;
 
             transport.SetConnectionData(IPinput.text, ConvertedPort);
 
