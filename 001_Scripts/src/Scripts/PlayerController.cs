@@ -215,15 +215,13 @@ public class PlayerController : NetworkBehaviour
         else
             IsGrounded = true;
 
-        Vector3 movementVelocity = moveDir;
-        rb.velocity = movementVelocity;
+        rb.velocity = moveDir;
     }
 
     //used to spin the player in the direction of travel
     private void Rotation()
     {
-        Vector3 targetDir = Vector3.zero;
-        targetDir = CameraObject.forward * vertical;
+        Vector3 targetDir = CameraObject.forward * vertical;
         targetDir += CameraObject.right * horizontal;
 
         targetDir.Normalize();
@@ -232,8 +230,7 @@ public class PlayerController : NetworkBehaviour
         if (targetDir == Vector3.zero)
             targetDir = transform.forward;
 
-        Quaternion tr = Quaternion.LookRotation(targetDir);
-        Quaternion targetRotation = Quaternion.Slerp(transform.rotation, tr, TurnSpeed * Time.deltaTime);
+        Quaternion targetRotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(targetDir), TurnSpeed * Time.deltaTime);
 
         transform.rotation = targetRotation;
     }
@@ -241,9 +238,7 @@ public class PlayerController : NetworkBehaviour
     //Camera control
     private void CameraFollowTarget()
     {
-        Vector3 targetPosition = CameraFollowTansform.position;
-
-        CameraObjectPivot.position = targetPosition;
+        CameraObjectPivot.position = CameraFollowTansform.position;
     }
 
     private void RotateCamera()
