@@ -5,8 +5,8 @@ using Unity.Netcode;
 using UnityEngine;
 using Xunit;
 
-// A test a job, played in a fresh example scene.
-public class JobTests
+// Each test plays a fresh example scene.
+public class GameTests
 {
     SampleScene scene = new();
 
