@@ -52,7 +52,7 @@ namespace UnityEngine.Networking.Types
 
 namespace Unity.Collections
 {
-    // NetVarString imports it
+    // the namespace only: NetVarString imports it
     class Namespace { }
 }
 
@@ -64,7 +64,7 @@ namespace Unity.Netcode.Components
         protected virtual bool OnIsServerAuthoritative() => true;
         public bool CanCommitToTransform => OnIsServerAuthoritative() ? IsServer : IsOwner;
 
-        // the authority's updates undo what others change
+        // where this peer can't commit, the authority's updates undo local changes
         internal void Sync(bool commit = false)
         {
             if (commit || CanCommitToTransform)

@@ -86,7 +86,7 @@ public class GameTests
         Assert.Single(Scene.Each<ImpactExplode>());
         Play("40");
         Assert.Empty(Scene.Each<ImpactExplode>());
-        // aimed 6 m ahead, it lands 5.4 to 6 m from both players
+        // aimed 6 m ahead, it lands 5.4 to 6 m from both players; the host had 1 health and respawned
         Assert.InRange(SampleScene.Player(1).Health.Value, 100 - (150 / 5.4f + 1), 100 - (150 / 6f + 1));
         Assert.Equal(100, SampleScene.Player(0).Health.Value);
         Assert.True(!loose.isKinematic && loose.velocity.z < 0);
